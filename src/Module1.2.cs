@@ -9,7 +9,7 @@ internal partial class Module1 {
         // 32-bit process.
         DataListElement* elements = (DataListElement*)(*(int*)((nint)list + 8));
         if (elements != null) {
-            dpt(elements);
+            DataListElement_Destruct(elements);
             delete((void*)elements);
         }
         DataList* next = (DataList*)(*(int*)((nint)list + 24));
@@ -26,7 +26,7 @@ internal partial class Module1 {
     internal static unsafe void ResetDataList(DataList* list, DataSets* dataSets) {
         DataListElement* elements = (DataListElement*)(*(int*)((nint)list + 8));
         if (elements != null) {
-            dpt(elements);
+            DataListElement_Destruct(elements);
             delete((void*)elements);
         }
         *(int*)((nint)list + 12) = 0;
@@ -52,7 +52,7 @@ internal partial class Module1 {
             return null;
         }
         DataListElement* element = dqd(list, index);
-        return dpx(element);
+        return DataListElement_GetVariable(element);
     }
 
     [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]

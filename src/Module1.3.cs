@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
+using static WatchLinkWeatLinkService.Module1;
 
 internal partial class Module1
     {
@@ -406,10 +407,10 @@ internal partial class Module1
                 num2++;
                 }
 
-            dsn((DateTime*)((byte*)a + 4), (DateTime*)((byte*)dailySummary1 + 4));
-            // State 0 means dsk accepts the two stored dates. A value of 2 marks a first half
+            CopyDateTime((DateTime*)((byte*)a + 4), (DateTime*)((byte*)dailySummary1 + 4));
+            // State 0 means IsSameDate accepts the two stored dates. A value of 2 marks a first half
             // whose date does not match.
-            if (dsk((DateTime*)((byte*)a + 4), (DateTime*)((byte*)a + 120)))
+            if (IsSameDate((DateTime*)((byte*)a + 4), (DateTime*)((byte*)a + 120)))
                 {
                 *((sbyte*)a + 377) = 0;
                 }
@@ -443,8 +444,8 @@ internal partial class Module1
                 num2++;
                 }
 
-            dsn((DateTime*)((byte*)a + 120), (DateTime*)((byte*)dailySummary2 + 4));
-            if (dsk((DateTime*)((byte*)a + 4), (DateTime*)((byte*)a + 120)))
+            CopyDateTime((DateTime*)((byte*)a + 120), (DateTime*)((byte*)dailySummary2 + 4));
+            if (IsSameDate((DateTime*)((byte*)a + 4), (DateTime*)((byte*)a + 120)))
                 {
                 *((sbyte*)a + 377) = 0;
                 }
@@ -753,9 +754,9 @@ internal partial class Module1
         {
         // Both halves get the same date. The leading short of each, which ewq treats as minutes of
         // the day, is then set to -1.
-        dsn((DateTime*)((byte*)a + 4), DT);
+        CopyDateTime((DateTime*)((byte*)a + 4), DT);
         *(short*)((byte*)a + 4) = -1;
-        dsn((DateTime*)((byte*)a + 120), DT);
+        CopyDateTime((DateTime*)((byte*)a + 120), DT);
         *(short*)((byte*)a + 120) = -1;
         bool result = true;
         return result;
@@ -766,15 +767,15 @@ internal partial class Module1
     internal static unsafe bool evy(DailySummaryObject* a, DateTime* aDate)
         {
         bool result;
-        // Returns false while the state byte is not 0 or while dsj holds for the two stored dates.
-        if (*((sbyte*)a + 377) != 0 || dsj((DateTime*)((byte*)a + 4), (DateTime*)((byte*)a + 120)))
+        // Returns false while the state byte is not 0 or while IsDifferentDate holds for the two stored dates.
+        if (*((sbyte*)a + 377) != 0 || IsDifferentDate((DateTime*)((byte*)a + 4), (DateTime*)((byte*)a + 120)))
             {
             result = false;
             }
         else
             {
 
-            result = dsk((DateTime*)((byte*)a + 4), aDate);
+            result = IsSameDate((DateTime*)((byte*)a + 4), aDate);
             }
         return result;
         }
@@ -791,17 +792,17 @@ internal partial class Module1
 
     internal static unsafe void ewq(SunriseSunset* a, DateTime* dtTime, float fTime)
         {
-        drh(dtTime, fTime);
+        SetTimeOfDay(dtTime, fTime);
         // A single wrap moves the date one day back or forward, so -30 becomes 1410 on the earlier
         // day. Values more than a day out of range stay out of range.
         if (*(short*)dtTime < 0)
             {
-            dsm(dtTime);
+            PreviousDay(dtTime);
             *(short*)dtTime = (short)(*(short*)dtTime + 1440);
             }
         else if (*(short*)dtTime >= 1440)
             {
-            dsl(dtTime);
+            NextDay(dtTime);
             *(short*)dtTime = (short)(*(short*)dtTime - 1440);
             }
         // A zero byte at 70 hands the shift to faj instead of the fixed minute offsets.
@@ -811,13 +812,13 @@ internal partial class Module1
             {
             // Offset 56 holds hours: 5.5 adds 330 minutes, with the fraction truncated toward
             // zero. A nonzero byte 69 adds a further 60 minutes.
-            drp(dtTime, (short)(int)(*(float*)((byte*)a + 56) * 60.0));
+            AddMinutes(dtTime, (short)(int)(*(float*)((byte*)a + 56) * 60.0));
             if (*((byte*)a + 69) != 0)
                 {
-                drp(dtTime, 60);
+                AddMinutes(dtTime, 60);
                 }
             }
-        drv(dtTime);
+        SplitMinutesOfDay(dtTime);
         }
 
     /*

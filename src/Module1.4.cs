@@ -1,3 +1,5 @@
+using static WatchLinkWeatLinkService.Module1;
+
 internal partial class Module1
 {
     internal static float CalcThwIndex(float tempValue, float humValue, float speedValue)
@@ -174,7 +176,7 @@ internal partial class Module1
 
     internal static unsafe bool SetRecordDate(DataRecordObject* ptr, DateTime* dateValue)
     {
-        dra(&ptr->wRecordDate, dateValue->wMonth, dateValue->wDay, dateValue->wYear);
+        SetDate(&ptr->wRecordDate, dateValue->wMonth, dateValue->wDay, dateValue->wYear);
         bool result = true;
         return result;
     }
@@ -797,13 +799,13 @@ internal partial class Module1
                 }
             }
             wdbPtr->nMonthIndex = i;
-            dra(&wdbPtr->curDate, wdbPtr->dbds[wdbPtr->nCurrentDatabase].month, (short)wdbPtr->nMonthIndex, wdbPtr->dbds[wdbPtr->nCurrentDatabase].year);
+            SetDate(&wdbPtr->curDate, wdbPtr->dbds[wdbPtr->nCurrentDatabase].month, (short)wdbPtr->nMonthIndex, wdbPtr->dbds[wdbPtr->nCurrentDatabase].year);
             // Type 1 records carry their time in wRecordDate. Other records get time -1 with
             // seconds and minutes zeroed.
             if (pRec->type == 1)
             {
                 wdbPtr->curDate.Time = pRec->record.wrd.wRecordDate;
-                drv(&wdbPtr->curDate);
+                SplitMinutesOfDay(&wdbPtr->curDate);
             }
             else
             {
@@ -864,7 +866,7 @@ internal partial class Module1
         else
         {
             wdbPtr->nMonthIndex = index3;
-            dra(&wdbPtr->curDate, wdbPtr->dbds[wdbPtr->nCurrentDatabase].month, (short)index3, wdbPtr->dbds[wdbPtr->nCurrentDatabase].year);
+            SetDate(&wdbPtr->curDate, wdbPtr->dbds[wdbPtr->nCurrentDatabase].month, (short)index3, wdbPtr->dbds[wdbPtr->nCurrentDatabase].year);
             if (pRec->type == 1)
             {
                 wdbPtr->curDate.Time = pRec->record.wrd.wRecordDate;
@@ -913,14 +915,14 @@ internal partial class Module1
                 }
             }
             wdbPtr->nMonthIndex = index2;
-            dra(&wdbPtr->curDate, wdbPtr->dbds[wdbPtr->nCurrentDatabase].month, (short)wdbPtr->nMonthIndex, wdbPtr->dbds[wdbPtr->nCurrentDatabase].year);
+            SetDate(&wdbPtr->curDate, wdbPtr->dbds[wdbPtr->nCurrentDatabase].month, (short)wdbPtr->nMonthIndex, wdbPtr->dbds[wdbPtr->nCurrentDatabase].year);
             if (pRec->type == 1)
             {
                 wdbPtr->curDate.Time = pRec->record.wrd.wRecordDate;
                 // A time of 1440 is carried over as time 0 after dsl is applied to the date.
                 if (wdbPtr->curDate.Time == 1440)
                 {
-                    dsl(&wdbPtr->curDate);
+                    NextDay(&wdbPtr->curDate);
                     wdbPtr->curDate.Time = 0;
                 }
             }
@@ -928,7 +930,7 @@ internal partial class Module1
             {
                 wdbPtr->curDate.Time = 0;
             }
-            drv(&wdbPtr->curDate);
+            SplitMinutesOfDay(&wdbPtr->curDate);
             // Lets the next call continue the day search from the current day instead of day 1.
             wdbPtr->bKeeper = 1;
             num = 0;
@@ -941,7 +943,7 @@ internal partial class Module1
         bool result;
         if (wdbPtr->curDate.bValid != 0)
         {
-            dsn(pRecDate, &wdbPtr->curDate);
+            CopyDateTime(pRecDate, &wdbPtr->curDate);
             result = true;
         }
         else

@@ -328,7 +328,7 @@ internal partial class Module1
 
 	internal static unsafe void DateList_Destruct(DateList* list)
 	{
-		eea((Longs*)list);
+		edz((Longs*)list);
 	}
 
 	internal static void EmptyStub3()
@@ -1015,7 +1015,7 @@ internal partial class Module1
 		fields[0] = 0;
 		fields[1] = 0;
 		fields[2] = 0;
-		dqa(list, _pDSs);
+		ResetDataList(list, _pDSs);
 		fields[6] = 0;
 		return list;
 	}

@@ -1,4 +1,5 @@
 using System;
+using static Module1;
 
 namespace WatchLinkWeatLinkService
 {
@@ -174,12 +175,12 @@ namespace WatchLinkWeatLinkService
 
         internal static unsafe sbyte* eyt(PlotVariable* @this, sbyte* nameStr)
         {
-            return dpa(*(int*)((byte*)@this + 16), DataVariableStrings.DATA_VARIABLE_NAME, nameStr);
+            return DataVariable_GetString((DataVariable*)*(int*)((byte*)@this + 16), DataVariableStrings.Name, nameStr);
         }
 
         internal static unsafe uint eze(PlotVariable* @this)
         {
-            return dpc(*(int*)((byte*)@this + 16), (DataVariableColors)(*(int*)((byte*)@this + 624)));
+            return DataVariable_GetColor((DataVariable*)*(int*)((byte*)@this + 16), (DataVariableColors)(*(int*)((byte*)@this + 624)));
         }
 
         internal static unsafe void ezh(SumVariable* @this)

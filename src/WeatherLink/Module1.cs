@@ -2,6 +2,7 @@ using System;
 using System.Windows.Forms;
 using System.Runtime.InteropServices;
 using System.Security;
+using static Module1;
  
 namespace WeatherLink
 {
@@ -13,17 +14,36 @@ namespace WeatherLink
 		extern static internal unsafe void* memcpy(void* p0, void* p1, uint p2);
 		[DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl), SuppressUnmanagedCodeSecurity]
 		extern static internal unsafe void* malloc(uint p0);
-		[DllImport(""), SuppressUnmanagedCodeSecurity]
-		extern static internal unsafe int LogMessage(sbyte* p0, sbyte* p1);
-		[DllImport(""), SuppressUnmanagedCodeSecurity]
-		extern static internal unsafe int LogMessage(uint p0, sbyte* p1);
+		/// <summary>
+		/// Appends a dated line "station: text" to messages.log in the current directory.
+		/// </summary>
+		static unsafe internal int LogMessage(sbyte* p0, sbyte* p1)
+		{
+			var line = System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " " + new string(p1) + ": " + new string(p0);
+			System.IO.File.AppendAllText("messages.log", line + Environment.NewLine);
+			return 0;
+		}
+		/// <summary>
+		/// Logs the system message of an error code.
+		/// </summary>
+		static unsafe internal int LogMessage(uint p0, sbyte* p1)
+		{
+			var message = (sbyte*)(Marshal.StringToHGlobalAnsi(new System.ComponentModel.Win32Exception((int)p0).Message).ToPointer());
+			var result = LogMessage(message, p1);
+			Marshal.FreeHGlobal(new IntPtr(message));
+			return result;
+		}
 		[DllImport("wininet.dll"), SuppressUnmanagedCodeSecurity]
 		extern static internal unsafe int FtpPutFileA(void* p0, sbyte* p1, sbyte* p2, uint p3, uint p4);
 		[DllImport("wininet.dll"), SuppressUnmanagedCodeSecurity]
 		extern static internal unsafe int FtpGetFileA(void* p0, sbyte* p1, sbyte* p2, int p3, uint p4, uint p5, uint p6);
-		[DllImport(""), SuppressUnmanagedCodeSecurity]
-		[return: MarshalAs(UnmanagedType.U1)]
-		extern static internal unsafe bool fny(Station* p0);
+		/// <summary>
+		/// True while the station's second upload flag is set; an inactive account clears it.
+		/// </summary>
+		static unsafe internal bool fny(Station* p0)
+		{
+			return ((byte*)(p0))[1925] != 0;
+		}
 		/// <summary>
 		/// Visits every record with fie, then runs fhx and fhu once over the whole database.
 		/// Returns 0 in every case.
@@ -31,7 +51,7 @@ namespace WeatherLink
 		static unsafe internal int fig(RainDatabase* database)
 		{
 			for (var index = 0; ((uint)index) < ((uint)fip(database)); index++) {
-				fie(database, index);
+				UpdateYearRain(database, index);
 			}
 			fhx(database);
 			fhu((RainRecordPtrs*)(database));
@@ -66,7 +86,7 @@ namespace WeatherLink
 				} else {
 					// On success the new record is the last one, at index count - 1, and only that
 					// record goes through fie before fhu and fhx run.
-					fie(database, fip(database) - 1);
+					UpdateYearRain(database, fip(database) - 1);
 					fhu((RainRecordPtrs*)(database));
 					fhx(database);
 					result = 0;
