@@ -14,6 +14,10 @@ namespace WeatherLink
 		extern static internal unsafe void* memcpy(void* p0, void* p1, uint p2);
 		[DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl), SuppressUnmanagedCodeSecurity]
 		extern static internal unsafe void* malloc(uint p0);
+		// Nonzero also logs the timed-out errors of the uploads.
+		static internal int gLogMore;
+		// Sends to the staging host of GetServerURL instead of the live one.
+		static internal bool stagingServer;
 		/// <summary>
 		/// Appends a dated line "station: text" to messages.log in the current directory.
 		/// </summary>
@@ -201,12 +205,28 @@ namespace WeatherLink
 			bool result;
 			var connection = *(int*)(((byte*)(ftp)) + 8);
 			var internet = *(int*)(((byte*)(ftp)) + 4);
-			if ((((0 == connection) || (0 == internet))) || (0 != FtpGetFileA((void*)(connection), remoteFileName, localFileName, 0, 128u, 2u, 0u))) {
-				result = true;
+			if ((((0 == connection) || (0 == internet))) || (0 == FtpGetFileA((void*)(connection), remoteFileName, localFileName, 0, 128u, 2u, 0u))) {
+				result = false;
 			} else {
 				result = true;
 			}
 			return result;
+		}
+		/// <summary>
+		/// Changes the remote directory on the connection at offset 8. An empty dir leaves it as it
+		/// is and succeeds.
+		/// </summary>
+		static unsafe internal bool fjb(FTPProtocol* ftp, sbyte* dir)
+		{
+			var length = strlen(dir);
+			if (length == 0) {
+				return true;
+			}
+			// ConvertPathToForwardSlashes changes the string in place, so it gets a copy.
+			var path = stackalloc sbyte[(int)(length) + 1];
+			memcpy((void*)(path), (void*)(dir), length + 1);
+			var connection = *(int*)(((byte*)(ftp)) + 8);
+			return 0 != FtpSetCurrentDirectoryA((void*)(connection), ConvertPathToForwardSlashes(path));
 		}
 		/// <summary>
 		/// Changes the string in place and returns the same pointer, which must point to writable,
@@ -874,6 +894,99 @@ namespace WeatherLink
 				return -2;
 			}
 			return 0;
+		}
+		/// <summary>
+		/// Sends buffer bytes 126-261 as packet bytes 11-146 under the header of SendIPHiLow1Packet
+		/// with cmd 1. The replies and return codes are those of SendIPHiLow1Packet.
+		/// </summary>
+		static unsafe internal int SendIPHiLow2Packet(byte* hiLowBuffer, Station* pStation)
+		{
+			var station = (byte*)(pStation);
+			var bArray = new byte[147];
+			// Bytes 0 and 2 (unit) stay 0.
+			bArray[1] = (byte)(4);// function code
+			bArray[3] = (byte)(1);// cmd
+			bArray[4] = station[1912 + 3];// mac
+			bArray[5] = station[1912 + 4];// mac
+			bArray[6] = station[1912 + 5];// mac
+			for (var index = 0; index < 4; index++) {
+				bArray[7 + index] = (byte)((*(int*)(station + 1920)) >> (24 - 8 * index) & 0XFF);// packetCount
+			}
+			Marshal.Copy(new IntPtr(hiLowBuffer + 126), bArray, 11, 136);
+			string sResponse;
+			int result;
+			try
+			{
+				var httpWReq = System.Net.WebRequest.Create(GetServerURL()) as System.Net.HttpWebRequest;
+				httpWReq.Timeout = 10000;
+				httpWReq.UserAgent = "WLSW/600";
+				httpWReq.KeepAlive = false;
+				httpWReq.Credentials = System.Net.CredentialCache.DefaultCredentials;
+				httpWReq.Method = "PUT";
+				httpWReq.ContentType = "application/octet-stream";
+				httpWReq.ContentLength = bArray.Length;
+				using (var reqStream = httpWReq.GetRequestStream())
+				{
+					reqStream.Write(bArray, 0, bArray.Length);
+				}
+				using (var httpWResp = httpWReq.GetResponse())
+				using (var sReader = new System.IO.StreamReader(httpWResp.GetResponseStream()))
+				{
+					sResponse = sReader.ReadToEnd();
+				}
+				if (sResponse.IndexOf("Account Inactive") >= 0)
+				{
+					station[1924] = 0;
+					station[1925] = 0;
+					if (station[1932] == 0)
+					{
+						station[1932] = 1;
+						OpenRenewWindow(false, pStation);
+					}
+					return -1;
+				}
+				if (sResponse.Equals("0\n#WL*\n"))
+				{
+					return 0;
+				}
+				result = -1;
+			}
+			catch (System.Exception ex)
+			{
+				if (ex.Message.IndexOf("timed out") > 0 && gLogMore == 0)
+				{
+					return -2;
+				}
+				// The message is logged below as a rejected reply is.
+				sResponse = ex.Message;
+				result = -2;
+			}
+			var responseText = (sbyte*)(Marshal.StringToHGlobalAnsi(sResponse).ToPointer());
+			LogMessage(responseText, (sbyte*)(station + 179));
+			Marshal.FreeHGlobal(new IntPtr(responseText));
+			return result;
+		}
+		/// <summary>
+		/// Opens a window telling that the station's upload account is inactive and must be
+		/// renewed. The window runs its own message loop on a new thread, so the caller goes on at
+		/// once unless modal asks it to wait until the window is closed.
+		/// </summary>
+		static unsafe internal void OpenRenewWindow(bool modal, Station* pStation)
+		{
+			var name = new string((sbyte*)(pStation) + 179);
+			var thread = new System.Threading.Thread(() =>
+			{
+				var form = new Form { Text = name, AutoSize = true, AutoSizeMode = AutoSizeMode.GrowAndShrink, StartPosition = FormStartPosition.CenterScreen };
+				form.Controls.Add(new Label { Text = "The upload account of station " + name + " is inactive and must be renewed.", AutoSize = true, Padding = new Padding(16) });
+				Application.Run(form);
+			});
+			thread.IsBackground = true;
+			thread.SetApartmentState(System.Threading.ApartmentState.STA);
+			thread.Start();
+			if (modal)
+			{
+				thread.Join();
+			}
 		}
 	}
 }
