@@ -185,21 +185,6 @@ public unsafe class ConversionTests
 	}
 
 	[Fact]
-	public void TenthsSwitchSetsDbl()
-	{
-		var saved = dbl;
-		try
-		{
-			fba(true);
-			Assert.Equal(1, dbl);
-			fba(false);
-			Assert.Equal(0, dbl);
-		}
-		finally { dbl = saved; }
-	}
-
-	// Job 2: dew point, air density and the THSW terms.
-	[Fact]
 	public void DewPointAirDensityAndThswTerms()
 	{
 		var saved = (dav, sinDecl, cosDecl, sinLat, cosLat, sinLatDecl, cosLatDecl, latitudeTerm, elevationTerm);

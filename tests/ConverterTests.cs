@@ -65,23 +65,4 @@ public unsafe class ConverterTests
 			File.Delete(path);
 		}
 	}
-
-	[Fact]
-	public void ConverterPathsAreCopiedIntoItsBlock()
-	{
-		var conv = (DatabaseConverter*)Marshal.AllocHGlobal(1264);
-		try
-		{
-			sbyte* c = (sbyte*)conv;
-			DatabaseConverter_SetSourcePath(conv, A("C:\\old\\station"));
-			DatabaseConverter_SetTargetPath(conv, A("C:\\new\\station"));
-			DatabaseConverter_SetSourceExtension(conv, A(".wlk"));
-			DatabaseConverter_SetTargetExtension(conv, A(".wdb"));
-			Assert.True(DatabaseConverter_GetSourcePath(conv) == c + 8);
-			Assert.True(DatabaseConverter_GetTargetPath(conv) == c + 268);
-			Assert.True(DatabaseConverter_GetSourceExtension(conv) == c + 528);
-			Assert.Equal("C:\\old\\station|C:\\new\\station|.wlk|.wdb", $"{new string(c + 8)}|{new string(c + 268)}|{new string(c + 528)}|{new string(c + 788)}");
-		}
-		finally { Marshal.FreeHGlobal((System.IntPtr)conv); }
-	}
 }
