@@ -2,8 +2,9 @@ internal partial class Module1
 {
 	/// <summary>
 	/// Resets a DailySummary1 block the way euq resets the second half: tag 2, minutes -1, the
-	/// highs and lows evu turns from 32767 to -32768 at 32767, the other shorts @30..86 at -32768,
-	/// the bytes @80, @81 and @88 at 255 and the 18 packed times @89..115 as triples 0, 0, 0x88.
+	/// highs and lows evu turns from 32767 to -32768 at 32767, the other shorts @30..84 at -32768,
+	/// the short @86 at 255 (euo reads only its low byte), the bytes @80, @81 and @88 at 255 and
+	/// the 18 packed times @89..115 as triples 0, 0, 0x88.
 	/// </summary>
 	internal static unsafe void etq(DailySummary1Object* a)
 	{
@@ -30,6 +31,7 @@ internal partial class Module1
 		fields[80] = 255;
 		fields[81] = 255;
 		fields[88] = 255;
+		*(short*)(fields + 86) = 255;
 		for (int offset = 89; offset < 116; offset += 3)
 		{
 			fields[offset] = 0;

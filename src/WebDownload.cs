@@ -29,8 +29,9 @@ internal class WebDownload
 	}
 
 	/// <summary>
-	/// Returns 1 with the response stream, which the caller closes. Returns 0 on any failure,
-	/// a status other than 200 included, and keeps the message for GetErrorMsg.
+	/// Returns 1 with the response body read into a memory stream, the response closed so the
+	/// connection is free for the next request. Returns 0 on any failure, a status other than 200
+	/// included, and keeps the message for GetErrorMsg.
 	/// </summary>
 	internal int DwnldWebData(ref System.IO.Stream dataStream)
 	{
@@ -46,7 +47,11 @@ internal class WebDownload
 				response.Close();
 				return 0;
 			}
-			dataStream = response.GetResponseStream();
+			var body = new System.IO.MemoryStream();
+			response.GetResponseStream().CopyTo(body);
+			response.Close();
+			body.Position = 0;
+			dataStream = body;
 			return 1;
 		}
 		catch (Exception ex)

@@ -138,6 +138,9 @@ public unsafe class NetworkTests : IDisposable
 			var stored = new byte[] { 1, 2, 3, 250 };
 			File.WriteAllBytes(Path.Combine(dir, "0A1B2C"), stored);
 			service.Activate("0A1B2C");
+			// The byte* overload drops the stream: each download must still free its connection.
+			for (int i = 0; i < 3; i++)
+				Assert.Equal(1, GetArchiveDataFromServer((Station*)station, (byte*)null));
 			Stream data = null;
 			Assert.Equal(1, GetArchiveDataFromServer((Station*)station, ref data));
 			var read = new MemoryStream();

@@ -61,6 +61,7 @@ public unsafe class OwnLogicTests
 		ConstructDateTime(&d2, 7, 5, 2024);
 		byte* a = Block(378), b = Block(378), c = Block(378);
 		evq((DailySummaryObject*)a, &d1);
+		Assert.Equal(-32768f, euo((DailySummary1Object*)a, WeatherDataID.WEATHER_ID_WIND_SPEED_CODE));
 		// Outside temperature 60 + 70 + 80 over 3 readings; rain 0.25; the day values @312..368.
 		*(double*)(a + 232) = 210.0; *(short*)(a + 328) = 3;
 		*(double*)(a + 304) = 0.25;
