@@ -11,7 +11,7 @@ internal partial class Module1
 		byte* fields = (byte*)a;
 		*(sbyte*)(fields + 28) = 2;
 		*(short*)(fields + 4) = -1;
-		for (int offset = 30; offset <= 86; offset += 2)
+		for (int offset = 30; offset < 86; offset += 2)
 		{
 			if (offset != 80)
 			{
