@@ -336,8 +336,7 @@ internal partial class Module1
         bool result;
         if (wIcon >= 0 && wIcon <= 15)
         {
-            // The whole byte is replaced, so the edit and mark bits read as clear afterwards.
-            ptr->bHardwareType = (sbyte)(wIcon & 15);
+            ptr->bHardwareType = (sbyte)(((byte)ptr->bHardwareType & 240) | (wIcon & 15));
             result = true;
         }
         else
@@ -381,7 +380,7 @@ internal partial class Module1
         bool result;
         if (txIdValue >= 0 && txIdValue <= 7)
         {
-            ptr->bTxFlags = (sbyte)((byte)ptr->bTxFlags | (txIdValue & 7));
+            ptr->bTxFlags = (sbyte)(((byte)ptr->bTxFlags & 248) | (txIdValue & 7));
             result = true;
         }
         else

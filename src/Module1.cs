@@ -788,6 +788,12 @@ internal partial class Module1
 		{
 			flw(name);
 		}
+		DataSet* next = *(DataSet**)((byte*)dataSet + 24);
+		if (next != null)
+		{
+			DataSet_Destruct(next);
+			delete(next);
+		}
 	}
 
 	internal static unsafe void DataSet_Clear(DataSet* dataSet)
@@ -803,14 +809,14 @@ internal partial class Module1
 		*(int*)(fields + 8) = 0;
 		*(int*)(fields + 16) = 0;
 		*(int*)(fields + 20) = 0;
-		// Clear also frees every set after this one through offset 24, while Destruct leaves that
-		// link alone.
+		// Clear also frees every set after this one through offset 24, as Destruct does.
 		DataSet* next = *(DataSet**)(fields + 24);
 		if (next != null)
 		{
 			DataSet_Destruct(next);
 			delete(next);
 		}
+		*(int*)(fields + 24) = 0;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]

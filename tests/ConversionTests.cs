@@ -36,6 +36,7 @@ public unsafe class ConversionTests
 			Assert.Equal(3, fbh(0.25f, true));
 			Assert.Equal(-3, fbh(-0.25f, true));
 			Assert.Equal(0, fbi(-90f, true));
+			Assert.Equal(85, fbi(-5f, true));
 			Assert.Equal(255, fbi(-91f, true));
 			Assert.Equal(255, fbi(166f, true));
 		}

@@ -151,8 +151,7 @@ public unsafe class OwnLogicTests
 		Assert.True(GetCurrentDataList((Station*)station) == null);
 		DestroyDataLists(lists);
 		DataSets_Destruct(ds);
-		DataSet_Destruct(sets[1]);  // Destruct does not follow the link @24
-		free(sets[1]); free(lists); free(ds); free(station);
+		free(lists); free(ds); free(station);
 	}
 
 	[Fact]

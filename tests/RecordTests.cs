@@ -95,14 +95,17 @@ public unsafe class RecordTests
 		Assert.Equal("9 0 True", $"{GetIcon(&w)} {GetEditStatus(&w)} {IsMarked(&w)}");
 		Assert.False(SetIcon(&w, 16));
 		Assert.False(SetIcon(&w, -1));
+		SetEditStatus(&w, 1);
 		Assert.True(SetIcon(&w, 4));
-		Assert.Equal("4 0 False", $"{GetIcon(&w)} {GetEditStatus(&w)} {IsMarked(&w)}");
+		Assert.Equal("4 1 True", $"{GetIcon(&w)} {GetEditStatus(&w)} {IsMarked(&w)}");
 		// Transmitter id bits 0-2 share a byte with the ET sign (bit 4).
 		SetET(&w, -0.1f, true);
 		Assert.True(SetTransmitterId(&w, 5));
 		Assert.False(SetTransmitterId(&w, 8));
 		Assert.False(SetTransmitterId(&w, -1));
 		Assert.Equal(5, GetTransmitterId(&w));
+		Assert.True(SetTransmitterId(&w, 2));
+		Assert.Equal(2, GetTransmitterId(&w));
 		Assert.Equal(-0.1f, GetET(&w, true));
 		// Record type (fas/fat) is the byte at 28.
 		var r = (DataRecordObject*)&w;

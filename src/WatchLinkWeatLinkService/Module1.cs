@@ -658,7 +658,7 @@ namespace WatchLinkWeatLinkService
                     t = (float)(t + 0.5);
                 else
                     t = (float)(t - 0.5);
-                offsetValue = (short)(int)(t + 90.0);
+                offsetValue = (short)((int)t + 90);
                 if (offsetValue < 0 || offsetValue > 255)
                     fbi = 255;
                 else

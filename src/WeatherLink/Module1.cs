@@ -665,6 +665,10 @@ namespace WeatherLink
 			}
 			catch (System.Exception ex)
 			{
+				if (httpWResp != null)
+				{
+					httpWResp.Close();
+				}
 				underError = ex;
 				// A timeout message is not logged unless gLogMore is nonzero. The method returns
 				// -2 either way. The check uses > 0, so a message that starts with "timed out" is
@@ -748,6 +752,10 @@ namespace WeatherLink
 			}
 			catch (System.Exception ex)
 			{
+				if (httpWResp != null)
+				{
+					httpWResp.Close();
+				}
 				underError = ex;
 				var errorText = (sbyte*)(Marshal.StringToHGlobalAnsi(underError.Message).ToPointer());
 				LogMessage(errorText, (sbyte*)(station + 179));
@@ -883,6 +891,10 @@ namespace WeatherLink
 			}
 			catch (System.Exception ex)
 			{
+				if (httpWResp != null)
+				{
+					httpWResp.Close();
+				}
 				underError = ex;
 				if (underError.Message.IndexOf("timed out") > 0 && gLogMore == 0)
 				{
